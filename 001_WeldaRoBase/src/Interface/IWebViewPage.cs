@@ -1,0 +1,7 @@
+namespace WeldaRo.Base.Interface
+{
+    public interface IWebViewPage
+    {
+        void NavigateUrl(string url);
+    }
+}
