@@ -1,16 +1,10 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using WeldaRo.Base.ApiModels;
-using WeldaRo.Base.ApiModels.Outward;
-using WeldaRo.Base.Enums;
 using WeldaRo.Base.Helpers;
-using WeldaRo.Base.Services;
-using WeldaRo.Base.Data;
 using ZXing.Net.Maui;
 using CommunityToolkit.Mvvm.Input;
 using Plugin.Fingerprint;
 using Plugin.Fingerprint.Abstractions;
-using WeldaRo.Base.ApiModels.Transactions;
 using Microsoft.Maui.Controls;
 
 namespace WeldaRo.Base.ViewModels;
