@@ -246,7 +246,7 @@ namespace WeldaRo.Base.Tests
         }
 
         [Fact]
-        public void SourceChangesAndPageLoadsReachThePlatformView()
+        public async Task SourceChangesAndPageLoadsReachThePlatformView()
         {
             var sources = new ConcurrentQueue<WebViewSource>();
             WebPageLoadEventArgs loaded = null;
@@ -259,7 +259,7 @@ namespace WeldaRo.Base.Tests
                 _webView.Source = source;
                 _webView.Refresh();
             });
-            _webView.WebPageLoadAsync("https://portal.example/", true).Wait();
+            await _webView.WebPageLoadAsync("https://portal.example/", true);
 
             Assert.Equal(new WebViewSource[] { source, null, source }, sources);
             Assert.Equal(("https://portal.example/", true), (loaded.url, loaded.finished));
