@@ -4,8 +4,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
@@ -17,7 +15,7 @@ namespace Xamarin.Forms
     {
         public static void Init(global::Android.App.Activity activity, Bundle bundle)
         {
-            Device.PlatformServices = new PlatformServices(Thread.CurrentThread);
+            Device.PlatformServices = new PlatformServices();
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
         }
 
@@ -26,35 +24,24 @@ namespace Xamarin.Forms
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
+        // Xamarin.Forms asks these for the app's start; what needs a screen or a phone is not supported here.
         private class PlatformServices : IPlatformServices
         {
-            private readonly Thread _mainThread;
-
-            public PlatformServices(Thread mainThread)
-            {
-                _mainThread = mainThread;
-            }
-
-            public bool IsInvokeRequired => Thread.CurrentThread != _mainThread;
-
-            public string RuntimePlatform => Device.Android;
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 
             public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
 
-            // There is no message loop here: what is meant for the main thread runs at once.
-            public void BeginInvokeOnMainThread(Action action) => action();
+            public bool IsInvokeRequired => throw new NotSupportedException();
 
-            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            public string RuntimePlatform => throw new NotSupportedException();
 
-            public string GetHash(string input) => GetMD5Hash(input);
+            public void BeginInvokeOnMainThread(Action action) => throw new NotSupportedException();
 
-            public string GetMD5Hash(string input)
-            {
-                using var md5 = MD5.Create();
-                return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).Replace("-", string.Empty).ToLowerInvariant();
-            }
+            public string GetHash(string input) => throw new NotSupportedException();
 
-            public Color GetNamedColor(string name) => Color.Default;
+            public string GetMD5Hash(string input) => throw new NotSupportedException();
+
+            public Color GetNamedColor(string name) => throw new NotSupportedException();
 
             public Ticker CreateTicker() => throw new NotSupportedException("No animations without a screen.");
 

@@ -63,6 +63,7 @@ namespace CommunityToolkit.Maui.Views
             {
                 using var path = new SKPath();
                 path.MoveTo(LineWidth / 2 + (line[0].X - left) * scale, LineWidth / 2 + (line[0].Y - top) * scale);
+                // From the first point too, so that a stroke of one point (a tap) leaves a dot.
                 foreach (var point in line)
                     path.LineTo(LineWidth / 2 + (point.X - left) * scale, LineWidth / 2 + (point.Y - top) * scale);
                 canvas.DrawPath(path, paint);

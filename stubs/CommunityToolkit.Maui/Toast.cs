@@ -8,7 +8,6 @@ namespace CommunityToolkit.Maui.Core
 {
     public enum ToastDuration
     {
-        Short,
         Long
     }
 }

@@ -20,15 +20,10 @@ namespace Plugin.Fingerprint.Abstractions
 
     public class AuthenticationRequestConfiguration
     {
+        // The sensor stand-ins show no prompt, so the title and the reason go no further.
         public AuthenticationRequestConfiguration(string title, string reason)
         {
-            Title = title;
-            Reason = reason;
         }
-
-        public string Title { get; }
-
-        public string Reason { get; }
     }
 
     public class FingerprintAuthenticationResult
