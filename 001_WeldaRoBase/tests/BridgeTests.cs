@@ -191,10 +191,7 @@ namespace WeldaRo.Base.Tests
         [Fact]
         public void SignatureAnswersThePngAndClosesThePage()
         {
-            Send("{\"a\":\"signature\",\"d\":[\"cb\"]}");
-            var page = Assert.IsType<SignaturePage>(_navigation.CurrentPage);
-            var pad = page.FindByName<DrawingView>("SignaturePad");
-            pad.Lines.Add(new() { new PointF(10, 10), new PointF(60, 40), new PointF(110, 10) });
+            var page = ShowSignaturePageWithAStroke();
 
             _scripts.Clear();
             _phone.Run(() => Press(page, "OK"));
@@ -210,9 +207,7 @@ namespace WeldaRo.Base.Tests
         [Fact]
         public void SignatureWithNoStrokesAnswersNothingAndThePageStays()
         {
-            Send("{\"a\":\"signature\",\"d\":[\"cb\"]}");
-            var page = Assert.IsType<SignaturePage>(_navigation.CurrentPage);
-            page.FindByName<DrawingView>("SignaturePad").Lines.Add(new() { new PointF(10, 10), new PointF(60, 40) });
+            var page = ShowSignaturePageWithAStroke();
 
             _scripts.Clear();
             _phone.Run(() => Press(page, "Clear"));
@@ -263,6 +258,14 @@ namespace WeldaRo.Base.Tests
 
             Assert.Equal(new WebViewSource[] { source, null, source }, sources);
             Assert.Equal(("https://portal.example/", true), (loaded.url, loaded.finished));
+        }
+
+        private SignaturePage ShowSignaturePageWithAStroke()
+        {
+            Send("{\"a\":\"signature\",\"d\":[\"cb\"]}");
+            var page = Assert.IsType<SignaturePage>(_navigation.CurrentPage);
+            page.FindByName<DrawingView>("SignaturePad").Lines.Add(new() { new PointF(10, 10), new PointF(60, 40), new PointF(110, 10) });
+            return page;
         }
 
         private static void Press(Page page, string text)

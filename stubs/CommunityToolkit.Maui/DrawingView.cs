@@ -58,14 +58,16 @@ namespace CommunityToolkit.Maui.Views
                 StrokeJoin = SKStrokeJoin.Round,
                 IsAntialias = true
             };
+            SKPoint Place(PointF point) => new SKPoint(LineWidth / 2 + (point.X - left) * scale, LineWidth / 2 + (point.Y - top) * scale);
+
             canvas.Clear(SKColors.Transparent);
             foreach (var line in Lines.Where(line => line.Count > 0))
             {
                 using var path = new SKPath();
-                path.MoveTo(LineWidth / 2 + (line[0].X - left) * scale, LineWidth / 2 + (line[0].Y - top) * scale);
+                path.MoveTo(Place(line[0]));
                 // From the first point too, so that a stroke of one point (a tap) leaves a dot.
                 foreach (var point in line)
-                    path.LineTo(LineWidth / 2 + (point.X - left) * scale, LineWidth / 2 + (point.Y - top) * scale);
+                    path.LineTo(Place(point));
                 canvas.DrawPath(path, paint);
             }
 
