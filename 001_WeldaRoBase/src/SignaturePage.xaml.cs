@@ -20,7 +20,7 @@ public partial class SignaturePage : ContentPage
 			return;
 		}
 
-		var imageStream = await SignaturePad.GetImageStream(300, 300);
+		using var imageStream = await SignaturePad.GetImageStream(300, 300);
 		if (imageStream != null)
 		{
 			// Convert the stream to a byte array

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -118,11 +119,21 @@ namespace WeldaRo.Base.Tests
         }
 
         [Fact]
-        public void OpenMapShowsThePlace()
+        public void OpenMapShowsThePlaceWhateverThePhonesLanguage()
         {
-            Send("{\"a\":\"openMap\",\"d\":[\"1.5\",\"103.8\"]}");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Send("{\"a\":\"openMap\",\"d\":[\"1.5\",\"103.8\"]}");
+                Send("{\"a\":\"openMap\",\"d\":[\"north\",\"103.8\"]}");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
-            Assert.Contains("Map: showing 1.5, 103.8", _console.ToString());
+            Assert.Equal("Map: showing 1.5, 103.8" + Environment.NewLine, _console.ToString());
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics.Platform;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -153,17 +154,19 @@ namespace WeldaRo.Base.Controls
 
                             await toast.Show();
                         }     
-                        await EvaluateJavaScriptAsync(t[0], new double[] { latitude, longitude });
                     }// Ignore error since we will use default location if null
                     catch { }
+                    await EvaluateJavaScriptAsync(t[0], new double[] { latitude, longitude });
                 });
             });
 
             // [Javascript] LocationExtension.openMap(1, 2);
             RegisterCallback("openMap", async t =>
             {
-                var lat = double.Parse(t[0]);
-                var lng = double.Parse(t[1]);
+                // The page sends dot-decimal coordinates whatever the phone's language; others open no map
+                if (!double.TryParse(t[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                    || !double.TryParse(t[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lng))
+                    return;
                 await Microsoft.Maui.ApplicationModel.Map.OpenAsync(lat, lng, new MapLaunchOptions());
             });
 

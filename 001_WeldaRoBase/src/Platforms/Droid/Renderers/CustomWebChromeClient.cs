@@ -155,6 +155,12 @@ namespace WeldaRo.Base.Platforms.Droid.Renderers
                             }
                         }
 
+                        // The camera's file is kept only when the camera took the photo
+                        if (results == null || !results[0].Equals(_cameraPhotoUri))
+                        {
+                            photoFile.Delete();
+                        }
+
                         // Apply image resizing if a maximum size is specified
                         if (results != null && _handler.VirtualView.Setting.ImageMaxSize > 0)
                         {
