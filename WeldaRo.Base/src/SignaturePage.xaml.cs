@@ -25,7 +25,7 @@ public partial class SignaturePage : ContentPage
 		{
 			// Convert the stream to a byte array
 			byte[] imageBytes = new byte[imageStream.Length];
-			await imageStream.ReadExactlyAsync(imageBytes, 0, (int)(imageStream.Length));
+			await imageStream.ReadExactlyAsync(imageBytes, 0, (int)imageStream.Length);
 			// Subscribers get the image as Base64 text; nothing is raised when no stream comes
 			// back.
 			PageDisapearing?.Invoke(Convert.ToBase64String(imageBytes));

@@ -238,7 +238,7 @@ namespace WeldaRo.Base.Controls
             RegisterCallback("bioCheck", t => {
                 Dispatcher.Dispatch(async () => {
                     string nameCallback = t[0];
-                    var available = (await CrossFingerprint.Current.GetAvailabilityAsync(false));
+                    var available = await CrossFingerprint.Current.GetAvailabilityAsync(false);
 
                     await EvaluateJavaScriptAsync(nameCallback, available.ToString());
                 });

@@ -30,9 +30,6 @@ namespace WeldaRo.Base.Helpers
             }
             catch { }
 
-            if (position == null)
-                return null;
-
             return position;
         }
 

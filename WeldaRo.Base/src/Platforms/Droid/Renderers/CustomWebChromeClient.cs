@@ -86,7 +86,7 @@ namespace WeldaRo.Base.Platforms.Droid.Renderers
             // Check and request media/storage permission
             Microsoft.Maui.ApplicationModel.PermissionStatus storageStatus;
 
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.Tiramisu)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 // Android 13 and above
                 storageStatus = await Microsoft.Maui.ApplicationModel.Permissions.RequestAsync<Microsoft.Maui.ApplicationModel.Permissions.Media>();
@@ -186,10 +186,10 @@ namespace WeldaRo.Base.Platforms.Droid.Renderers
                                 }
 
                                 // Save the result to the GetExternalFilesDir(Environment.DirectoryPictures) directory.
-                                if (WeldaRo.Base.Platforms.Droid.Helpers.UtilityImplementation.ResizeImage(activity, results[i], path, _handler.VirtualView.Setting.ImageMaxSize))
+                                if (UtilityImplementation.ResizeImage(activity, results[i], path, _handler.VirtualView.Setting.ImageMaxSize))
                                 {
                                     // Update the uri with the latest "file" scheme
-                                    results.SetValue(Android.Net.Uri.FromFile(new Java.IO.File(path)), i);
+                                    results[i] = Android.Net.Uri.FromFile(new Java.IO.File(path));
                                 }
                             }
 
